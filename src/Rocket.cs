@@ -1,0 +1,120 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Projectile that flies straight along its forward axis and pushes every CPMPlayer within
+/// explosionRadius when it explodes on a layer hit or after 5 seconds.
+/// </summary>
+public class Rocket : MonoBehaviour
+{
+	private void Explode()
+	{
+		CPMPlayer[] array = FindObjectsOfType<CPMPlayer>();
+		foreach (CPMPlayer cpmplayer in array)
+		{
+			// Points from the player to the rocket, so negating it pushes the player away from the
+			// blast.
+			Vector3 vector = base.transform.position - cpmplayer.transform.position;
+			if (vector.sqrMagnitude < this.explosionRadius * this.explosionRadius)
+			{
+				// Ranges from 0 to 1 and is 1 only when the rocket is directly below the player,
+				// which strengthens the vertical push for blasts under the feet.
+				float num = Mathf.Max(Vector3.Dot(vector.normalized, Vector3.down), 0f);
+				Vector3 vector2 = vector;
+				vector2.y = 0f;
+				// From here on vector holds only the vertical offset and vector2 only the
+				// horizontal one, so the two push parts are scaled separately.
+				vector.x = 0f;
+				vector.z = 0f;
+				// sqrMagnitude / magnitude equals the vertical distance, so d is the radius minus
+				// that height: 2 units below gives 5 - 2 = 3. A zero vertical offset makes this
+				// 0/0, which gives NaN.
+				float d = this.explosionRadius - vector.sqrMagnitude / vector.magnitude;
+				// Vertical part is d times 4 to 5.5; horizontal part is a flat 4 per unit of
+				// horizontal offset and does not fall off with distance.
+				Vector3 vector3 = -vector.normalized * d * (4f + 1.5f * num) + -vector2 * 4f;
+				// Caps upward speed so that close blasts under the player cannot launch too far.
+				if (vector3.y > 32f)
+				{
+					vector3.y = 32f;
+				}
+				cpmplayer.ConcPush(vector3);
+			}
+		}
+		GameObject gameObject = new GameObject("boom");
+		gameObject.transform.position = base.transform.position;
+		AudioSource audioSource = gameObject.AddComponent<AudioSource>();
+		audioSource.spatialBlend = 1f;
+		// Throws if explodeSounds is empty, because Range(0, 0) returns 0.
+		audioSource.clip = this.explodeSounds[UnityEngine.Random.Range(0, this.explodeSounds.Length)];
+		audioSource.volume = 0.5f;
+		audioSource.Play();
+		UnityEngine.Object.Destroy(gameObject, 3f);
+		// Spawned one unit back along forward so the effect sits in front of the surface instead
+		// of inside it.
+		GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.prefabExplosion, base.transform.position - base.transform.forward, Quaternion.identity);
+		UnityEngine.Object.Destroy(gameObject2, 2f);
+		Transform transform = base.transform.Find("Trail");
+		ParticleSystem[] componentsInChildren = transform.GetComponentsInChildren<ParticleSystem>();
+		for (int j = 0; j < componentsInChildren.Length; j++)
+		{
+			componentsInChildren[j].enableEmission = false;
+		}
+		// The trail is detached and emission stopped so particles already emitted fade out over 5
+		// seconds after the rocket itself is destroyed.
+		transform.SetParent(null);
+		UnityEngine.Object.Destroy(transform.gameObject, 5f);
+		UnityEngine.Object.Destroy(base.gameObject);
+		// Destroy is deferred to the end of the frame, so transform is still readable here.
+		if (this.ghost != null)
+		{
+			this.ghost.CallCmdExplode(base.transform.forward);
+		}
+	}
+
+	private void Update()
+	{
+		base.transform.position += base.transform.forward * this.speed * Time.deltaTime;
+		if (this.ghost)
+		{
+			this.ghost.transform.position = base.transform.position;
+			this.ghost.transform.rotation = base.transform.rotation;
+		}
+		RaycastHit raycastHit = default(RaycastHit);
+		// Casts from one unit behind the rocket for 1.25 units so a fast rocket does not pass
+		// through thin geometry between frames; 512 is a layer mask.
+		if (Physics.Raycast(base.transform.position + base.transform.forward * -1f, base.transform.forward, out raycastHit, 1.25f, 512))
+		{
+			base.transform.position = raycastHit.point;
+			this.Explode();
+		}
+		this.lifetime += Time.deltaTime;
+		// Explode destroys the object at end of frame, but a hit and a timeout in the same frame
+		// would each call Explode.
+		if (this.lifetime > 5f)
+		{
+			this.Explode();
+		}
+	}
+
+	private void OnDrawGizmos()
+	{
+		Gizmos.color = Color.red;
+		Gizmos.DrawLine(base.transform.position + base.transform.forward * -1f, base.transform.position + base.transform.forward * 0.25f);
+	}
+
+	public GameObject prefabExplosion;
+
+	public AudioClip[] explodeSounds;
+
+	private float lifetime;
+
+	public float speed;
+
+	[HideInInspector]
+	public NetworkRocket ghost;
+
+	private float explosionRadius = 5f;
+
+	private float idealDistance = 1f;
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+using UnityEngine.Networking;
+using ConcGame;
+
+public class SingleplayerMenu : MonoBehaviour
+{
+    public MapManager mapManager;
+    public GameServer server;
+    public GameObject selectSkillMenu;
+
+    /// <summary>
+    /// Stops any running host, then starts a local host that skips to the given jump.
+    /// </summary>
+    public void BeginSingleplayerGame(string map, int jump = 0)
+    {
+        mapManager.SetMapToLoadOnServerStart(map);
+
+        // flip the host/client
+        server.StopHost();
+        NetworkServer.Shutdown();
+        Globals.skipToJump = jump;
+        Globals.isMultiplayer = false;
+        Globals.inMainMenu = false;
+        server.reportToMasterServer = false;
+        try
+        {
+            server.StartHostSingleplayer();
+        }
+        catch
+        {
+            // On any failure to start the port is raised by one and the start retried, with no
+            // upper limit.
+            Globals.singlePlayerPort++;
+            BeginSingleplayerGame(map, jump);
+        }
+    }
+
+    public void PlayJump(string map, int jump)
+    {
+        BeginSingleplayerGame(map, jump);
+    }
+}
