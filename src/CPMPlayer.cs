@@ -1,6 +1,12 @@
 using UnityEngine;
 using UnityEngine.PostProcessing;
 
+struct Cmd
+{
+    public float forwardMove;
+    public float rightMove;
+}
+
 public class CPMPlayer : MonoBehaviour
 {
     [HideInInspector]

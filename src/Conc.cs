@@ -1,5 +1,7 @@
 using UnityEngine;
 
+namespace ConcGame
+{
 public partial class Conc : MonoBehaviour
 {
     private Rigidbody body;
@@ -25,6 +27,8 @@ public partial class Conc : MonoBehaviour
     private float wallBounciness = 0.5f;
     private float floorBounciness = 2.5f;
     private float maxBounceVelocity = 8f;
+
+    private Vector3 velocity, forces;
 
     // Start is called before the first frame update
     void Start()
@@ -95,7 +99,7 @@ public partial class Conc : MonoBehaviour
         if (ghost != null)
         {
             ghost.GetComponent<UnityEngine.Networking.NetworkTransform>().sendInterval = 0f;
-            ghost.CallCmdExplode();
+            ghost.CmdExplode();
         }
     }
     
@@ -175,4 +179,5 @@ public partial class Conc : MonoBehaviour
 
         transform.position = transform.position + velocity * Time.deltaTime;
     }
+}
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ConcGame;
 
 public class ConcThrow : MonoBehaviour
 {

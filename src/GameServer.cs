@@ -33,6 +33,7 @@ public class GameServer : NetworkManager
 
     float lastMasterServerPing;
     public float masterServerPingInterval = 15f;
+    public string masterServerURL = "http://www.masterserver.example/server/api";
 
     PlayerNetworking GetPlayer(NetworkMessage msg) {
         return msg.conn.playerControllers[0].gameObject.GetComponent<PlayerNetworking>();
@@ -66,7 +67,7 @@ public class GameServer : NetworkManager
     IEnumerator _AddToMasterServer(string serverName, int port, int currentPlayers, int maxPlayers, string map, string password, MasterServerListCallback callback)
     {
         password = (password == string.Empty) ? "0" : "1";
-        WWW www = new WWW("http://www.masterserver.example/server/api?action=update" +
+        WWW www = new WWW(masterServerURL + "?action=update" +
             "&name=" + WWW.EscapeURL(serverName ?? string.Empty) + "&port=" + port +
             "&players=" + currentPlayers +
             "&maxPlayers=" + maxPlayers +
@@ -81,7 +82,7 @@ public class GameServer : NetworkManager
 
     IEnumerator PingMasterServer() 
     {
-        WWW www = new WWW("http://www.masterserver.example/server/api?action=ping&players=" + NetworkServer.connections.Count);
+        WWW www = new WWW(masterServerURL + "?action=ping&players=" + NetworkServer.connections.Count);
         yield return www;
     }
     // Use this for initialization

@@ -143,7 +143,7 @@ public class JumpCompleteOverlay : MonoBehaviour
         int addIndex = 1;
         // Appends " (1)", " (2)" and so on until the name is unused, e.g. "Map - Jump 3 - Conc
         // (2)" when the plain name and " (1)" already exist.
-        while (File.Exists(Globals.replayDirectory + fullFilename))
+        while (File.Exists(Globals.replayDirectory + fullFilename + ".rec"))
         {
             fullFilename = filename + " (" + addIndex + ")";
             addIndex++;

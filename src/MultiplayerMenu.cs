@@ -97,7 +97,7 @@ public class MultiplayerMenu : MonoBehaviour
         // Old entries are cleared before the request, so the list stays empty while waiting.
         ClearServerList();
 
-        WWW www = new WWW("http://www.master-server.example/server/api?action=list");
+        WWW www = new WWW(server.masterServerURL + "?action=list");
         yield return www;
 
         Debug.Log(www.text);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Networking.NetworkSystem;
+using ConcGame;
 public class NetworkConc : NetworkBehaviour
 {
     public AudioClip[] explodeSounds;

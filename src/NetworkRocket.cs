@@ -15,6 +15,8 @@ public partial class NetworkRocket : NetworkBehaviour {
 	public float speed;
 
 	bool isLocalVersion;
+
+	Vector3 forwardDir;
 	
 	public override void OnStartAuthority()
 	{

@@ -39,7 +39,7 @@ public class PlayerNetworkingService : BaseNetworkService
     //Player properies
     public void SetPlayerName(string name) {
         if (networkBehaviour == null) return;
-        playerNetworkBehaviour.CallCmdSetPlayerName(name);
+        playerNetworkBehaviour.CmdSetPlayerName(name);
     }
 
     public string GetPlayerName() {
@@ -49,7 +49,7 @@ public class PlayerNetworkingService : BaseNetworkService
 
     public void CmdSetCurrentJumpNumber(int jump) {
         if (networkBehaviour == null) return;
-        playerNetworkBehaviour.CallCmdSetCurrentJumpNumber(jump);
+        playerNetworkBehaviour.CmdSetCurrentJumpNumber(jump);
     }
 
  
@@ -58,17 +58,17 @@ public class PlayerNetworkingService : BaseNetworkService
             player.anim.Play(jumping ? "Jump" : "UprightMotion");
             return;
         }
-        playerNetworkBehaviour.CallCmdSetJumpState(jumping);
+        playerNetworkBehaviour.CmdSetJumpState(jumping);
     }
     public void RpcOnJumpState(bool jumping) {
         if (networkBehaviour == null) return;
-        playerNetworkBehaviour.CallRpcOnJumpState(jumping);
+        playerNetworkBehaviour.RpcOnJumpState(jumping);
     }
 
 
     public void CmdSetAnimationState(float fwd, float side) {
         if (networkBehaviour == null) return;
-        playerNetworkBehaviour.CallCmdSetAnimationState(fwd, side);
+        playerNetworkBehaviour.CmdSetAnimationState(fwd, side);
     }
     public WalkAnimState GetAnimState() {
         if (networkBehaviour == null) return new WalkAnimState(0,0);

@@ -10,6 +10,9 @@ public partial class PlayerSimulator : MonoBehaviour {
     [System.Serializable]
     private partial class Frame {
         public Frame(Vector3 pos, Quaternion rot, Vector3 vel) { this.pos = pos; this.rot = rot; this.vel = vel; }
+        public Vector3 pos;
+        public Quaternion rot;
+        public Vector3 vel;
     }
     private enum ActionType {
         JUMP,
@@ -23,6 +26,7 @@ public partial class PlayerSimulator : MonoBehaviour {
         public Action(float time, ActionType action, Vector3 vector) { this.time = time; this.action = action; this.vectorData = vector; }
         public float time;
         public ActionType action;
+        public Vector3 vectorData;
     }
 
     /// <summary>
@@ -195,7 +199,7 @@ public partial class PlayerSimulator : MonoBehaviour {
         // The controller is disabled so its own movement does not fight the interpolated position
         // and velocity set each Update.
         ply.enabled = false;
-        if (playbackSkill == MapSkillType.CONCUSSION) { conc.enabled = false; }
+        if (playbackSkill == MapSkillType.CONC) { conc.enabled = false; }
         if (playbackSkill == MapSkillType.ROCKET) { rocket.enabled = false; }
 
         GameEventManager.actionSetHUDVisible(false);
@@ -205,7 +209,7 @@ public partial class PlayerSimulator : MonoBehaviour {
         playing = false;
 
         ply.enabled = true;
-        if (playbackSkill == MapSkillType.CONCUSSION) { conc.enabled = true; }
+        if (playbackSkill == MapSkillType.CONC) { conc.enabled = true; }
         if (playbackSkill == MapSkillType.ROCKET) { rocket.enabled = true; }
 
         GameEventManager.actionSetHUDVisible(true);

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class Push : MonoBehaviour {
 
+    public Vector3 force;
+
     /// <summary>
     /// Holds the last collider to enter the trigger. It may be null when the collider has no
     /// CPMPlayer.

@@ -68,7 +68,7 @@ public class Rocket : MonoBehaviour
 		// Destroy is deferred to the end of the frame, so transform is still readable here.
 		if (this.ghost != null)
 		{
-			this.ghost.CallCmdExplode(base.transform.forward);
+			this.ghost.CmdExplode(base.transform.forward);
 		}
 	}
 

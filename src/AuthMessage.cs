@@ -1,0 +1,7 @@
+using UnityEngine.Networking;
+
+public class AuthMessage : MessageBase
+{
+    public string userName;
+    public ulong userID;
+}

@@ -1,0 +1,5 @@
+public interface IMapHUB
+{
+    int GetCurrentJump();
+    void SetCurrentJump(int jump);
+}
