@@ -51,9 +51,14 @@ public class UIMaster : MonoBehaviour
         {
             HideMenus();
             loadingMenu.GetComponent<LoadingMenuAnimCallback>().Finish();
+            // Multiplayer starts leave this set; the new player's Start reads it.
+            Globals.inMainMenu = false;
         };
         GameEventManager.onMapCompletedEvent += delegate (CPMPlayer ply) { levelCompleteOverlay.gameObject.SetActive(true); };
-        GameEventManager.onPlayerChat += delegate (string name, string text) { chatUI.chat.text += name + ": " + text + "\n"; };
+        GameEventManager.onPlayerChat += delegate (string name, string text)
+        {
+            chatUI.chat.text += (chatUI.chat.text == string.Empty ? "" : "\n") + name + ": " + text;
+        };
     }
 
     void Update()

@@ -19,7 +19,7 @@ namespace UnityEngine
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal static List<(float time, Action act)> timers = new List<(float, Action)>();
         internal static List<Action> nextFrame = new List<Action>();
-        static int building;
+        internal static int building;
         static Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         /// <summary>Clears the whole world and the engine's static state (tests run one after another).</summary>

@@ -89,7 +89,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;
             components.Add(c);
-            if (c is Behaviour b && activeInHierarchy) Engine.Wake(b);
+            if (c is Behaviour b && activeInHierarchy && Engine.building == 0) Engine.Wake(b);
             return c;
         }
 

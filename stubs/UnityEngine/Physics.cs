@@ -91,8 +91,8 @@ namespace UnityEngine
                 var info = new ControllerColliderHit { collider = hit, point = transform.position, normal = Physics.Axis(axis) * -Math.Sign(motion[axis]), moveDirection = motion.normalized };
                 foreach (var mb in GetComponents<MonoBehaviour>()) Engine.Call(mb, "OnControllerColliderHit", info);
             }
-            Bounds now = bounds;
-            isGrounded = solids.Any(c => Math.Abs(now.min.y - c.bounds.max.y) < 0.01f && Physics.Overlap(now, c.bounds, 0) && Physics.Overlap(now, c.bounds, 2));
+            // As in Unity: grounded when this move touched the ground (a move with no fall leaves it false).
+            isGrounded = (flags & CollisionFlags.Below) != 0;
             velocity = (transform.position - start) / Time.deltaTime;
             return flags;
         }
