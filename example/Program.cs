@@ -1,5 +1,5 @@
 // The Unity player's stand-in: starts the game's scenes, then reads commands (standard input, or a file
-// named as an argument) and runs frames at 60 a second. Logs go to standard error, the screen to standard output.
+// named as an argument) and runs frames at 60 a real second. Logs go to standard error, the screen to standard output.
 using System;
 using System.Globalization;
 using System.IO;
@@ -35,8 +35,8 @@ public static class Program
                     if (!Engine.Click(arg)) Console.WriteLine("no active button or toggle '" + arg + "'");
                     break;
                 case "set":
-                    int space = arg.LastIndexOf(' ');
-                    if (space < 0 || !Engine.Set(arg.Substring(0, space), arg.Substring(space + 1))) Console.WriteLine("nothing to set at '" + arg + "'");
+                    string[] nameValue = arg.Split(' ', 2);
+                    if (!Engine.Set(nameValue[0], nameValue.Length > 1 ? nameValue[1] : string.Empty)) Console.WriteLine("nothing to set at '" + arg + "'");
                     break;
                 case "press":
                 case "release":
@@ -53,7 +53,14 @@ public static class Program
                     Input.SetAxis("Mouse Y", float.Parse(d[1], CultureInfo.InvariantCulture));
                     break;
                 case "wait":
-                    Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                    // Paced at 60 frames a real second, so the network (WWW) answers in game time as it would.
+                    var clock = System.Diagnostics.Stopwatch.StartNew();
+                    for (int frame = 1; frame <= Mathf.RoundToInt(float.Parse(arg, CultureInfo.InvariantCulture) * 60f); frame++)
+                    {
+                        Engine.Frame();
+                        int ahead = frame * 1000 / 60 - (int)clock.ElapsedMilliseconds;
+                        if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+                    }
                     continue;
                 case "screen":
                     Console.Write(Engine.ScreenText());

@@ -66,7 +66,12 @@ namespace Steamworks
         internal static void Post(T param)
         {
             foreach (APIDispatchDelegate handler in handlers.ToArray())
-                if (!(handler.Target is UnityEngine.Object owner) || owner) handler(param, false);
+                if (!(handler.Target is UnityEngine.Object owner) || owner)
+                {
+                    // Steam runs callbacks from the game's frame, where Unity logs what they throw.
+                    try { handler(param, false); }
+                    catch (Exception ex) { UnityEngine.Debug.LogException(ex); }
+                }
         }
     }
 }

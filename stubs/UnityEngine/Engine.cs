@@ -25,6 +25,11 @@ namespace UnityEngine
         /// <summary>Clears the whole world and the engine's static state (tests run one after another).</summary>
         public static void Reset()
         {
+            foreach (var go in objects)
+            {
+                go.destroyed = true;
+                foreach (var c in go.components) c.destroyed = true;
+            }
             objects.Clear();
             destroyQueue.Clear();
             coroutines.Clear();
@@ -189,13 +194,16 @@ namespace UnityEngine
             {
                 if (!objects.Remove(go)) return;
                 foreach (Transform child in go.transform) DestroyNow(child.gameObject);
+                // As in Unity, the object's components are all still there during each one's OnDestroy.
                 foreach (var c in go.components.ToList()) DestroyComponent(c, go.wasActive);
+                foreach (var c in go.components) c.destroyed = true;
                 go.transform._parent?.children.Remove(go.transform);
                 go.destroyed = true;
             }
             else if (obj is Component c && !c.destroyed)
             {
                 DestroyComponent(c, c.gameObject.activeInHierarchy);
+                c.destroyed = true;
                 c.gameObject.components.Remove(c);
             }
             else if (obj != null) obj.destroyed = true;
@@ -208,7 +216,6 @@ namespace UnityEngine
                 if (active && b.enabled) Call(b, "OnDisable");
                 Call(b, "OnDestroy");
             }
-            c.destroyed = true;
         }
 
         internal static T Instantiate<T>(T original, Vector3? position, Quaternion? rotation, Transform parent) where T : Object

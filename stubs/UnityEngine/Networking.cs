@@ -1,5 +1,5 @@
 // Stand-in for Unity's old networking (UNet), in one process: host mode (a server plus its local client)
-// works fully; a client started toward another address cannot reach a game here and fails on the next frame.
+// works fully; a client started toward another address cannot reach a game here and times out after a second.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -249,18 +249,18 @@ namespace UnityEngine.Networking
             return client;
         }
 
-        /// <summary>No game can be reached from here: the connection fails on the next frame.</summary>
+        /// <summary>No game can be reached from here: the connection times out after a second.</summary>
         public NetworkClient StartClient()
         {
             var attempt = client = new NetworkClient();
             Debug.Log("Connecting to " + networkAddress + ":" + networkPort);
             OnStartClient(attempt);
-            Engine.nextFrame.Add(() =>
+            Engine.timers.Add((Time.time + 1f, () =>
             {
                 if (client != attempt) return;
                 Debug.Log("Failed to connect to " + networkAddress + ":" + networkPort);
                 OnClientDisconnect(new NetworkConnection { address = networkAddress });
-            });
+            }));
             return attempt;
         }
 
