@@ -20,13 +20,14 @@ public class Screenshotter : MonoBehaviour
         CenterOnTargetObject();
     }
     /// <summary>
-    /// Deactivates every object that has a MonoBehaviour, then reactivates this object, the camera
-    /// and the target's whole hierarchy, so only the current jump is in the shot.
+    /// Deactivates every object that has a MonoBehaviour and every other jump, then reactivates this
+    /// object, the camera and the target's whole hierarchy, so only the current jump is in the shot.
     /// </summary>
     void CenterOnTargetObject()
     {
         //Hide everything
         foreach (MonoBehaviour t in GameObject.FindObjectsOfType<MonoBehaviour>()) { t.gameObject.SetActive(false); }
+        hub.SetJumpVisible(currentJump + 1);
         this.gameObject.SetActive(true);
         cam.gameObject.SetActive(true);
         //Except what we need
