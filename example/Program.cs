@@ -43,7 +43,9 @@ public static class Program
                     Input.SetKey(Key(arg), words[0] == "press");
                     break;
                 case "tap":
+                    // Held two frames, as a key press spans several: the player reads the ground every other frame.
                     Input.SetKey(Key(arg), true);
+                    Engine.Frame();
                     Engine.Frame();
                     Input.SetKey(Key(arg), false);
                     break;

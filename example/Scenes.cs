@@ -416,7 +416,7 @@ public static class Scenes
             Obj("SpawnPoint", jump);
             Box("Floor", jump, new Vector3(0f, -1.5f, 10f), new Vector3(4f, 1f, 24f), false, WorldLayer);
             Box("End", jump, new Vector3(0f, 0f, 21f), new Vector3(4f, 2f, 1f), true).gameObject.AddComponent<TeleportToHUB>();
-            Box("Fail", jump, new Vector3(0f, -8f, 10f), new Vector3(40f, 2f, 60f), true).gameObject.AddComponent<Teleport>();
+            Box("Fail", jump, new Vector3(0f, -8f, 10f), new Vector3(100f, 2f, 120f), true).gameObject.AddComponent<Teleport>();
             var pickup = Box("ConcPickup", jump, Vector3.zero, new Vector3(1f, 2f, 1f), true).gameObject;
             pickup.AddComponent<AudioSource>();
             pickup.AddComponent<ConcPickup>().model = Obj("Model", pickup).transform;
