@@ -193,7 +193,7 @@ public class CPMPlayer : MonoBehaviour
             {
                 menuCamera.SetActive(true);
             }
-            if (ConcGame.Globals.isMultiplayer)
+            if (SteamManager.Initialized)
             {
                 Steamworks.SteamFriends.ClearRichPresence();
             }

@@ -216,7 +216,8 @@ public class MultiplayerTests : IClassFixture<MasterServer>
         Host(game);
         Assert.Equal(Environment.UserName, Globals.localPlayer.networkService.GetPlayerName());
         Assert.Contains("[Steam] rich presence connect = 127.0.0.1:7777", Debug.logs);
-        Server.ChangeMap("Map2");
-        Assert.Contains("[Steam] rich presence cleared", Debug.logs);
+        game.Tap(KeyCode.Escape);
+        game.Click("QuitToMenu");
+        Assert.Equal("[Steam] rich presence cleared", Debug.logs.Last(l => l.StartsWith("[Steam]")));
     }
 }
