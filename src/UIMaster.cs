@@ -38,7 +38,8 @@ public class UIMaster : MonoBehaviour
 
         GameEventManager.actionReturnToMainMenu += ReturnToMainMenu;
         GameEventManager.actionSelectSkill += delegate () { selectSkillMenu.SetActive(true); };
-        GameEventManager.actionShowJumpCompleteOverlay += delegate (string msg, GameEventManager.EmptyMessage callback) { jumpCompleteOverlay.ShowOverlay(msg, callback); };
+        // A watched replay, or the run replayed behind the overlay, ending again: no second overlay or saved replay.
+        GameEventManager.actionShowJumpCompleteOverlay += delegate (string msg, GameEventManager.EmptyMessage callback) { if (!Globals.inReplay && !jumpCompleteOverlay.gameObject.activeSelf) jumpCompleteOverlay.ShowOverlay(msg, callback); };
         GameEventManager.actionToggleESCMenu += ToggleESCMenu;
         GameEventManager.actionCloseESCMenu += delegate () { escapeMenu.HideMenu(); };
         GameEventManager.onMapLoadingEvent += ShowLoadingMenu;
