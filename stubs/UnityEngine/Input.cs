@@ -53,11 +53,8 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static float GetAxisRaw(string axis) { return axes.TryGetValue(axis, out var v) ? v : 0f; }
-        public static float GetAxis(string axis) { return GetAxisRaw(axis); }
     }
 
     public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5 }

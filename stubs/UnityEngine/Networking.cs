@@ -58,7 +58,6 @@ namespace UnityEngine.Networking
     {
         internal Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
         public NetworkConnection connection;
-        public bool isConnected { get { return connection != null; } }
         public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers[msgType] = handler; }
         public bool Send(short msgType, MessageBase msg) { return connection != null && connection.Send(msgType, msg); }
     }

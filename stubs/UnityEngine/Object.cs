@@ -37,7 +37,6 @@ namespace UnityEngine
         {
             if (obj) Engine.destroyQueue.Add((obj, Time.time + t));
         }
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {
             var go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -60,7 +59,6 @@ namespace UnityEngine
         internal List<Component> components = new List<Component>();
         internal bool active = true, wasActive, keep;
         public int layer;
-        public string tag = "Untagged";
         public Transform transform;
 
         public GameObject() : this("New Game Object") { }
@@ -94,7 +92,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
-        public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
         public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -141,7 +138,6 @@ namespace UnityEngine
         public GameObject gameObject;
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get { return gameObject.tag; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
@@ -176,13 +172,11 @@ namespace UnityEngine
             if (Engine.Step(co)) Engine.coroutines.Add(co);
             return co;
         }
-        public void StopAllCoroutines() { Engine.coroutines.RemoveAll(c => c.owner == this); }
         public void Invoke(string methodName, float time)
         {
             var target = this;
             Engine.timers.Add((Time.time + time, () => { if (target) Engine.Call(target, methodName); }));
         }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Coroutine

@@ -47,7 +47,7 @@ namespace UnityEngine.UI
     public class Text : Graphic { public string text = string.Empty; }
     public class Image : Graphic { public Sprite sprite; }
 
-    public struct ColorBlock { public Color normalColor, highlightedColor, pressedColor, disabledColor; }
+    public struct ColorBlock { public Color normalColor; }
 
     public class Selectable : MonoBehaviour
     {
