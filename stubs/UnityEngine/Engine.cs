@@ -132,10 +132,7 @@ namespace UnityEngine
                 methods[key] = m;
             }
             if (m == null) return false;
-            try
-            {
-                if (m.Invoke(c, args) is IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine);
-            }
+            try { m.Invoke(c, args); }
             catch (Exception ex) { Debug.LogException(ex is TargetInvocationException ? ex.InnerException : ex); }
             return true;
         }
