@@ -330,6 +330,7 @@ public static class Scenes
         uim.loadingMenu = Obj("Loading", ui, false);
         uim.loadingMenu.AddComponent<LoadingMenuAnimCallback>();
         Label("Text", uim.loadingMenu, "Loading...");
+        Add<UIAnimRotate>("Icon", uim.loadingMenu);
 
         // HUD: active at boot, it subscribes in Start and hides itself
         var hud = uim.HUD = Add<HUD>("HUD", ui);

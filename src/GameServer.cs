@@ -206,6 +206,7 @@ public class GameServer : NetworkManager
         Debug.Log("OnClientDisconnect");
         Debug.Log("Player left the game");
         if (!Globals.inGame) {
+            Globals.isMultiplayer = false;
             FindObjectOfType<UIMaster>().ShowMultiplayerMenu();
         } else {
             Globals.Reset();

@@ -179,7 +179,7 @@ public class MultiplayerMenu : MonoBehaviour
         NetworkServer.Shutdown();
         Globals.isMultiplayer = true;
         mapManager.SetMapToLoadOnServerStart(mapList.selectedItem.mapFile);
-        server.StartHost();
+        server.StartHostMultiplayer(7777);
     }
 
 
@@ -208,6 +208,7 @@ public class MultiplayerMenu : MonoBehaviour
     public void CancelJoiningServer()
     {
         server.StopClient();
+        Globals.isMultiplayer = false;
     }
 
     public void DirectJoinHost()

@@ -88,6 +88,8 @@ public class UIMaster : MonoBehaviour
             overlay.SetActive(false);
         mainMenu.SetActive(true);
         Globals.inMainMenu = true;
+        MouseLocker.RemoveLock("esc");
+        MouseLocker.RemoveLock("jumpComplete");
         MouseLocker.AddLock("menu");
     }
 
@@ -117,6 +119,8 @@ public class UIMaster : MonoBehaviour
     /// </summary>
     public void SendChat()
     {
+        if (server.client == null)
+            return;
         server.client.Send(CustomNetMessages.CHAT, new StringMessage(chatInput.text));
         chatInput.text = string.Empty;
     }

@@ -23,6 +23,7 @@ public class UIReplayList : MonoBehaviour
         foreach (ReplayUI row in rows)
             Destroy(row.gameObject);
         rows.Clear();
+        selectedItem = string.Empty;
 
         string[] files = Directory.GetFiles(Globals.replayDirectory, "*.rec");
         Array.Sort(files);

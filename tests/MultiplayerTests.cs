@@ -118,9 +118,10 @@ public class MultiplayerTests : IClassFixture<MasterServer>
         game.Wait(1.1f);
         Assert.DoesNotContain("Connecting...", game.Screen);
         Assert.Contains("[DirectJoin]", game.Screen);
+        Assert.False(Globals.isMultiplayer);
 
         game.Click(button, "Cancel");
-        Assert.False(Server.isNetworkActive);
+        Assert.False(Server.isNetworkActive || Globals.isMultiplayer);
         game.Wait(1.1f);
         Assert.DoesNotContain("Connecting...", game.Screen);
         game.NoErrors();
@@ -207,10 +208,10 @@ public class MultiplayerTests : IClassFixture<MasterServer>
         Steamworks.SteamFriends.PostJoinRequest("127.0.0.1");
         Assert.False(Server.isNetworkActive);
         Assert.Single(Debug.errors);
-        Steamworks.SteamFriends.PostJoinRequest("127.0.0.1:7777");
+        Steamworks.SteamFriends.PostJoinRequest("127.0.0.1:7778");
         game.Frames(1);
         Assert.Contains("Connecting...", game.Screen);
-        Assert.Equal(("127.0.0.1", 7777), (Server.networkAddress, Server.networkPort));
+        Assert.Equal(("127.0.0.1", 7778), (Server.networkAddress, Server.networkPort));
         game.Click("Cancel");
 
         Host(game);

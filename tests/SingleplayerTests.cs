@@ -189,6 +189,9 @@ public class SingleplayerTests
         Assert.DoesNotContain("LOCKED", cards[1]);
         game.Click("SingleplayerMenu/Back", "Singleplayer", "Rocket");
         Assert.Contains("LOCKED", Cards(game)[1]);
+        game.Click("Play");
+        game.Frames(3);
+        Assert.False(MouseLocker.isLocked);
         game.NoErrors();
     }
 

@@ -226,6 +226,8 @@ public class WeaponsAndReplayTests
         game.Click("ReplayOverlay");
         game.Frames(3);
         Assert.Contains("[Singleplayer]", game.Screen);
+        game.Click("Replays", "Watch");
+        Assert.Contains("[Watch]", game.Screen);
         game.NoErrors();
     }
 

@@ -180,6 +180,11 @@ namespace UnityEngine
 
         public static void LoadScene(string name)
         {
+            if (!scenes.ContainsKey(name))
+            {
+                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
+                return;
+            }
             foreach (var go in objects.Where(g => g.transform.parent == null && !g.keep).ToList()) DestroyNow(go);
             activeScene = name;
             Build(scenes[name]);
@@ -335,13 +340,13 @@ namespace UnityEngine
                 var button = go.GetComponent<Button>();
                 if (button != null && button.enabled && button.interactable)
                 {
-                    button.onClick.Invoke();
+                    Run(button.onClick.Invoke);
                     return true;
                 }
                 var toggle = go.GetComponent<Toggle>();
                 if (toggle != null)
                 {
-                    toggle.isOn = !toggle.isOn;
+                    Run(() => toggle.isOn = !toggle.isOn);
                     return true;
                 }
             }
@@ -354,12 +359,16 @@ namespace UnityEngine
             foreach (var go in Active(name))
             {
                 var slider = go.GetComponent<Slider>();
-                if (slider != null) slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                 var toggle = go.GetComponent<Toggle>();
-                if (toggle != null) toggle.isOn = value == "on" || value == "true";
                 var field = go.GetComponent<InputField>();
-                if (field != null) field.text = value;
-                if (slider != null || toggle != null || field != null) return true;
+                if (slider == null && toggle == null && field == null) continue;
+                Run(() =>
+                {
+                    if (slider != null) slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                    if (toggle != null) toggle.isOn = value == "on" || value == "true";
+                    if (field != null) field.text = value;
+                });
+                return true;
             }
             return false;
         }

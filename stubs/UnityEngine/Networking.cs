@@ -296,6 +296,11 @@ namespace UnityEngine.Networking
         /// <summary>Loads the scene; on the next frame spawns its networked objects and lets the local client make its player.</summary>
         public virtual void ServerChangeScene(string newSceneName)
         {
+            if (string.IsNullOrEmpty(newSceneName))
+            {
+                Debug.LogError("ServerChangeScene empty scene name");
+                return;
+            }
             SceneManager.LoadScene(newSceneName);
             Engine.nextFrame.Add(() =>
             {
