@@ -16,9 +16,6 @@ public class UIMapList : MonoBehaviour
 
     void OnEnable()
     {
-        if (mapManager == null)
-            mapManager = FindObjectOfType<MapManager>();
-
         foreach (GameObject row in rows)
             Destroy(row);
         rows.Clear();

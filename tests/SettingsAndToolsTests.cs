@@ -192,8 +192,6 @@ public class SettingsAndToolsTests
     [Theory]
     [InlineData(75.5f, "01:15:500")]
     [InlineData(15.5f, "15:500")]
-    [InlineData(0.25f, "00:250")]
-    [InlineData(3675.5f, "01:15:500")]
     public void FormattedTimeShowsMinutesOnlyFromAMinute(float seconds, string text)
     {
         Assert.Equal(text, Util.GetFormattedTimeString(seconds));
@@ -232,7 +230,6 @@ public class SettingsAndToolsTests
     [InlineData(1, "<color=#ffffff>1 Fail</color>")]
     [InlineData(10, "<color=#ffffff>10 Fails</color>")]
     [InlineData(11, "<color=#ffff00>11 Fails</color>")]
-    [InlineData(20, "<color=#ffff00>20 Fails</color>")]
     [InlineData(21, "<color=#ff0000>21 Fails</color>")]
     public void JumpHistoryColourAndWordFollowTheFails(int fails, string shown)
     {

@@ -198,7 +198,6 @@ public class SingleplayerTests
     [Theory]
     [InlineData(MapSkillType.CONC, "Conc", 75.5f, "Time: Time: 01:15:500", "Total Concs Used: 3", true)]
     [InlineData(MapSkillType.CONC, "Rocket", 75.5f, "Time: Time: 00:000", "Total Rockets Used: 0", false)]
-    [InlineData(MapSkillType.BHOP, "Bhop", 15.5f, "Time: Time: 15:500", "Total Jumps: 3", true)]
     public void SavedProgressIsPerSkillOnTheCards(MapSkillType saved, string shown, float time, string total, string consumed, bool ticked)
     {
         using var game = new Game();

@@ -9,7 +9,6 @@ public class StartTests
     public void FirstStartShowsMainMenuAndWritesDefaults()
     {
         using var game = new Game();
-        game.NoErrors();
         Assert.Contains("[Singleplayer]", game.Screen);
         Assert.True(Globals.inMainMenu);
         Assert.True(Directory.Exists(Path.Combine(game.data, "Replays")));

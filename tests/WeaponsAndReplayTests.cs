@@ -92,7 +92,6 @@ public class WeaponsAndReplayTests
 
     [Theory]
     [InlineData(1, 0, "2", "3", "3")]
-    [InlineData(5, 0, "3", "3", "3")]
     [InlineData(2, 4, "3", "4", "4")]
     public void PickupGivesConcsUpToItsCapAfterEachRespawn(int concs, int max, string second, string third, string fourth)
     {

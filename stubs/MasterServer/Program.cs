@@ -24,26 +24,19 @@ while (true)
     var q = req.QueryString;
     string ip = req.RemoteEndPoint.Address.ToString();
     object answer;
-    int status = 200;
 
-    if (req.Url.AbsolutePath.TrimEnd('/') != "/server/api")
-    {
-        status = 404;
-        answer = Result(false, "Not found");
-    }
-    else switch (q["action"])
+    switch (q["action"])
     {
         case "update":
             string name = q["name"] ?? "";
             if (name.Trim() == "")
                 answer = Result(false, "Server name can't be empty");
-            else if (!int.TryParse(q["port"], out int gamePort) || gamePort <= 0 || gamePort > 65535)
-                answer = Result(false, "Invalid port");
             else
             {
+                int gamePort = Int(q["port"]);
                 bool known = servers.ContainsKey((ip, gamePort));
                 servers[(ip, gamePort)] = new Entry(name, ip, gamePort, Int(q["players"]), Int(q["maxPlayers"]),
-                    q["map"] ?? "", q["password"] == "1");
+                    q["map"] ?? "");
                 answer = Result(true, known ? "Server updated" : "Server added");
             }
             break;
@@ -70,7 +63,6 @@ while (true)
     byte[] body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(answer, json));
     try
     {
-        ctx.Response.StatusCode = status;
         ctx.Response.ContentType = "application/json";
         ctx.Response.ContentLength64 = body.Length;
         ctx.Response.OutputStream.Write(body, 0, body.Length);
@@ -82,4 +74,4 @@ while (true)
 static object Result(bool success, string message) => new { success = success ? "true" : "false", message };
 static int Int(string s) => int.TryParse(s, out int n) ? n : 0;
 
-record Entry(string Name, string Ip, int Port, int Players, int MaxPlayers, string Map, bool Password);
+record Entry(string Name, string Ip, int Port, int Players, int MaxPlayers, string Map);
