@@ -57,7 +57,7 @@ namespace UnityEngine
         public static float GetAxisRaw(string axis) { return axes.TryGetValue(axis, out var v) ? v : 0f; }
     }
 
-    public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5 }
+    public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4 }
 
     public class Event
     {
@@ -68,7 +68,7 @@ namespace UnityEngine
         public int button;
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {

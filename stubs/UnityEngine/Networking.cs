@@ -18,7 +18,6 @@ namespace UnityEngine.Networking
     {
         public uint Value;
         public NetworkInstanceId(uint value) { Value = value; }
-        public override string ToString() { return Value.ToString(); }
     }
 
     public class MsgType { public const short Highest = 47; }
@@ -27,7 +26,6 @@ namespace UnityEngine.Networking
 
     public class NetworkMessage
     {
-        public short msgType;
         public NetworkConnection conn;
         internal MessageBase message;
         public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new() { return (TMsg)message; }
@@ -40,8 +38,6 @@ namespace UnityEngine.Networking
     /// <summary>One end of a connection; Send hands the message to the handler registered on the other end.</summary>
     public class NetworkConnection
     {
-        public int connectionId;
-        public string address = "localhost";
         public List<PlayerController> playerControllers = new List<PlayerController>();
         internal Dictionary<short, NetworkMessageDelegate> remoteHandlers = new Dictionary<short, NetworkMessageDelegate>();
         internal NetworkConnection remote;
@@ -49,7 +45,7 @@ namespace UnityEngine.Networking
         public virtual bool Send(short msgType, MessageBase msg)
         {
             if (remote == null || !remoteHandlers.TryGetValue(msgType, out var handler)) return false;
-            handler(new NetworkMessage { msgType = msgType, conn = remote, message = msg });
+            handler(new NetworkMessage { conn = remote, message = msg });
             return true;
         }
     }
@@ -91,11 +87,6 @@ namespace UnityEngine.Networking
         }
 
         public static void Spawn(GameObject obj) { Spawn(obj, null, false); }
-        public static bool SpawnWithClientAuthority(GameObject obj, GameObject player)
-        {
-            Spawn(obj, connections.FirstOrDefault(c => c.playerControllers.Any(p => p.gameObject == player)), false);
-            return true;
-        }
         public static bool SpawnWithClientAuthority(GameObject obj, NetworkConnection conn)
         {
             Spawn(obj, conn, false);
@@ -112,7 +103,6 @@ namespace UnityEngine.Networking
         {
             var identity = obj.GetComponent<NetworkIdentity>() ?? obj.AddComponent<NetworkIdentity>();
             identity.netId = new NetworkInstanceId(++nextId);
-            identity.isServer = identity.isClient = true;
             identity.isLocalPlayer = isPlayer;
             identity.hasAuthority = owner != null;
             identity.connectionToClient = owner;
@@ -189,15 +179,13 @@ namespace UnityEngine.Networking
     public class NetworkIdentity : MonoBehaviour
     {
         public NetworkInstanceId netId;
-        public bool isServer, isClient, isLocalPlayer, hasAuthority;
+        public bool isLocalPlayer, hasAuthority;
         public NetworkConnection connectionToClient;
     }
 
     public class NetworkBehaviour : MonoBehaviour
     {
         NetworkIdentity identity { get { return GetComponent<NetworkIdentity>(); } }
-        public bool isServer { get { return identity != null && identity.isServer; } }
-        public bool isClient { get { return identity != null && identity.isClient; } }
         public bool isLocalPlayer { get { return identity != null && identity.isLocalPlayer; } }
         public bool hasAuthority { get { return identity != null && identity.hasAuthority; } }
         public NetworkInstanceId netId { get { return identity != null ? identity.netId : new NetworkInstanceId(0); } }
@@ -235,7 +223,7 @@ namespace UnityEngine.Networking
             OnStartServer();
             OnStartHost();
             client = new NetworkClient();
-            var local = new NetworkConnection { address = "localhost" };
+            var local = new NetworkConnection();
             serverToClient = new NetworkConnection { remote = local, remoteHandlers = client.handlers };
             local.remote = serverToClient;
             local.remoteHandlers = NetworkServer.handlers;
@@ -258,7 +246,7 @@ namespace UnityEngine.Networking
             {
                 if (client != attempt) return;
                 Debug.Log("Failed to connect to " + networkAddress + ":" + networkPort);
-                OnClientDisconnect(new NetworkConnection { address = networkAddress });
+                OnClientDisconnect(new NetworkConnection());
             }));
             return attempt;
         }

@@ -13,9 +13,7 @@ namespace UnityEngine
 
     public class ControllerColliderHit
     {
-        public Collider collider;
-        public Vector3 point, normal, moveDirection;
-        public GameObject gameObject { get { return collider.gameObject; } }
+        public Vector3 normal;
     }
 
     public struct RaycastHit
@@ -87,7 +85,7 @@ namespace UnityEngine
                 transform.position += Physics.Axis(axis) * d;
                 if (hit == null) continue;
                 flags |= axis != 1 ? CollisionFlags.Sides : motion.y < 0f ? CollisionFlags.Below : CollisionFlags.Above;
-                var info = new ControllerColliderHit { collider = hit, point = transform.position, normal = Physics.Axis(axis) * -Math.Sign(motion[axis]), moveDirection = motion.normalized };
+                var info = new ControllerColliderHit { normal = Physics.Axis(axis) * -Math.Sign(motion[axis]) };
                 foreach (var mb in GetComponents<MonoBehaviour>()) Engine.Call(mb, "OnControllerColliderHit", info);
             }
             // As in Unity: grounded when this move touched the ground (a move with no fall leaves it false).

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal List<Delegate> listeners = new List<Delegate>();
-        public void RemoveAllListeners() { listeners.Clear(); }
         internal UnityEventBase CloneWith(Func<Delegate, Delegate> map)
         {
             var copy = (UnityEventBase)MemberwiseClone();
@@ -51,7 +50,7 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        public enum Transition { None, ColorTint }
         public Transition transition = Transition.ColorTint;
         public ColorBlock colors;
         public bool interactable = true;
