@@ -577,6 +577,7 @@ public class CPMPlayer : MonoBehaviour
         float scale = CmdScale();
 
         //Set movement direction
+        SetMovementDir();
         wishdir = new Vector3(_cmd.rightMove, 0, _cmd.forwardMove);
         wishdir = transform.TransformDirection(wishdir);
         wishdir.Normalize();

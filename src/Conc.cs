@@ -87,7 +87,7 @@ public partial class Conc : MonoBehaviour
         boom.transform.position = transform.position;
         AudioSource explodesound = boom.AddComponent<AudioSource>() as AudioSource;
         explodesound.spatialBlend = 1f;
-        explodesound.clip = explodeSounds[Random.Range(0, explodeSounds.Length - 1)];
+        explodesound.clip = explodeSounds[Random.Range(0, explodeSounds.Length)];
         explodesound.volume = 0.5f;
         explodesound.Play();
         GameObject.Destroy(boom, 3f);
@@ -155,7 +155,7 @@ public partial class Conc : MonoBehaviour
             // into a wall leaves 5 back out, and 20 into a wall leaves 8 because the twist is
             // capped.
             velocity -= Vector3.Project(horizontal, normal.normalized) + twist;
-            audio.PlayOneShot(bounceSounds[Random.Range(0, bounceSounds.Length - 1)]);
+            audio.PlayOneShot(bounceSounds[Random.Range(0, bounceSounds.Length)]);
         }
         horizontal = velocity;
         horizontal.x = 0;

@@ -77,6 +77,12 @@ public class GameServer : NetworkManager
 
         Debug.Log(www.text);
         JSONNode result = JSON.Parse(www.text);
+        // A failed request, or a reply that isn't JSON, parses to no node.
+        if (result == null)
+        {
+            callback(false, www.error ?? "Invalid reply from the master server");
+            yield break;
+        }
         callback(result["success"].Value == "true", result["message"].Value);
     }
 
@@ -168,13 +174,17 @@ public class GameServer : NetworkManager
     public override void OnServerConnect(NetworkConnection conn)
     {
         Debug.Log("OnServerConnect (OnPlayerConnected)");
-        StartCoroutine(PingMasterServer());
+        if (reportToMasterServer) {
+            StartCoroutine(PingMasterServer());
+        }
     }
 
     public override void OnServerDisconnect(NetworkConnection conn)
     {
         base.OnServerDisconnect(conn);
-        StartCoroutine(PingMasterServer());
+        if (reportToMasterServer) {
+            StartCoroutine(PingMasterServer());
+        }
     }
 
     public override void OnStartClient(NetworkClient client)

@@ -235,7 +235,7 @@ public class HUD : MonoBehaviour {
             if( Conc.selectedSkill == MapSkillType.ROCKET)
             {
                 concDisplayIcon.enabled = false;
-                concCounter.enabled = false;
+                concCounter.enabled = true;
             }
             if( (Conc.selectedSkill == MapSkillType.BHOP) || (Conc.selectedSkill == MapSkillType.CLIMB))
             {

@@ -137,6 +137,8 @@ public class JumpCompleteOverlay : MonoBehaviour
             gameSkill = "Rocket";
         if (Globals.selectedSkill == MapSkillType.BHOP)
             gameSkill = "Bunnyhop";
+        if (Globals.selectedSkill == MapSkillType.CLIMB)
+            gameSkill = "Climb";
 
         string filename = Globals.mapInfo.mapName + " - Jump " + Globals.activeJump + " - " + gameSkill;
         string fullFilename = filename;

@@ -131,12 +131,12 @@ public class MapUI : MonoBehaviour, IMapUI
 
         playButton.onClick.AddListener(delegate ()
         {
-            // With all ten done play restarts at jump 1, otherwise at the first jump after the
-            // completed count, capped at 10.
-            if (countCompleted == 10)
+            // With all the map's jumps done play restarts at jump 1, otherwise at the first jump
+            // after the completed count, capped at the map's last jump.
+            if (countCompleted == jumpNum)
                 spMenu.BeginSingleplayerGame(mi.mapFile, 1);
             else
-                spMenu.BeginSingleplayerGame(mi.mapFile, Mathf.Min(countCompleted + 1, 10));
+                spMenu.BeginSingleplayerGame(mi.mapFile, Mathf.Min(countCompleted + 1, jumpNum));
         });
 
         jumpsCompleted.text = countCompleted + "/" + mi.jumpScreenShots.Count + " Jumps Completed";

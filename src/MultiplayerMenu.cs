@@ -102,6 +102,9 @@ public class MultiplayerMenu : MonoBehaviour
 
         Debug.Log(www.text);
         var node = JSON.Parse(www.text);
+        // A failed request, or a reply that isn't JSON, parses to no node and lists nothing.
+        if (node == null)
+            yield break;
 
         // The passworded field is not read from the response and stays false.
         foreach (JSONNode n in node["servers"].AsArray)
@@ -131,6 +134,10 @@ public class MultiplayerMenu : MonoBehaviour
 
     public void CreateGame()
     {
+        // No map selected means nothing happens, and no server is listed.
+        if (string.IsNullOrEmpty(mapList.selectedItem.mapFile))
+            return;
+
         server.reportToMasterServer = inputListServer.isOn;
 
         // if server is listed in server list, check to make sure that request is processed first
@@ -213,13 +220,17 @@ public class MultiplayerMenu : MonoBehaviour
 
     public void DirectJoinHost()
     {
+        // A port field that is not a number joins nothing.
+        int port;
+        if (!int.TryParse(joinPort.text, out port))
+            return;
+
         server.StopHost();
         NetworkServer.Shutdown();
         Globals.isMultiplayer = true;
 
         server.networkAddress = joinIP.text;
-        // int.Parse throws if the port field is not a number.
-        server.networkPort = int.Parse(joinPort.text);
+        server.networkPort = port;
         server.StartClient();
 
         connectingMessage.SetActive(true);

@@ -30,6 +30,7 @@ public class NetworkedMapHUB : NetworkBehaviour, IMapHUB {
     [Client]
     void OnJumpChanged(int jump) {
         Debug.Log("[CL] Best jump changed to " + jump);
+        currentJump = jump;
         hub.UpdateDoorVisibility(jump);
     }
 }

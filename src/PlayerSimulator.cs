@@ -237,7 +237,7 @@ public partial class PlayerSimulator : MonoBehaviour {
     /// list. LoadRecording and LoadRecordingHeader read in this exact order.
     /// </summary>
     public void SaveRecording(string fileName) {
-        FileStream file = File.Open(Globals.replayDirectory + "/" + fileName + ".rec", FileMode.Create);
+        using FileStream file = File.Open(Globals.replayDirectory + "/" + fileName + ".rec", FileMode.Create);
         BinaryWriter writer = new BinaryWriter(file);
         BinaryFormatter bf = getBinaryFormatter();
 
@@ -257,7 +257,7 @@ public partial class PlayerSimulator : MonoBehaviour {
 
     public void LoadRecording(string fileName) {
         // Unlike SaveRecording, no "/" is inserted after replayDirectory.
-        FileStream file = File.Open(Globals.replayDirectory + fileName + ".rec", FileMode.Open);
+        using FileStream file = File.Open(Globals.replayDirectory + fileName + ".rec", FileMode.Open);
         BinaryReader reader = new BinaryReader(file);
         BinaryFormatter bf = getBinaryFormatter();
 
@@ -276,7 +276,7 @@ public partial class PlayerSimulator : MonoBehaviour {
     /// </summary>
     public static RecordingHeader LoadRecordingHeader(string fileName) {
         RecordingHeader header = new RecordingHeader();
-        FileStream file = File.Open(Globals.replayDirectory + fileName + ".rec", FileMode.Open);
+        using FileStream file = File.Open(Globals.replayDirectory + fileName + ".rec", FileMode.Open);
         BinaryReader reader = new BinaryReader(file);
 
         header.mapFile = reader.ReadString();

@@ -5,8 +5,7 @@ public partial class Push : MonoBehaviour {
     public Vector3 force;
 
     /// <summary>
-    /// Holds the last collider to enter the trigger. It may be null when the collider has no
-    /// CPMPlayer.
+    /// Holds the last player to enter the trigger, until that player leaves it.
     /// </summary>
     CPMPlayer ply = null;
 
@@ -20,11 +19,13 @@ public partial class Push : MonoBehaviour {
 	}
 
     void OnTriggerEnter(Collider other) {
-        ply = other.GetComponent<CPMPlayer>();
+        if (other.GetComponent<CPMPlayer>() != null) {
+            ply = other.GetComponent<CPMPlayer>();
+        }
     }
 
     void OnTriggerExit(Collider other) {
-        if (ply != null) {
+        if (ply != null && other.GetComponent<CPMPlayer>() == ply) {
             ply = null;
         }
     }

@@ -26,10 +26,8 @@ public class Rocket : MonoBehaviour
 				// horizontal one, so the two push parts are scaled separately.
 				vector.x = 0f;
 				vector.z = 0f;
-				// sqrMagnitude / magnitude equals the vertical distance, so d is the radius minus
-				// that height: 2 units below gives 5 - 2 = 3. A zero vertical offset makes this
-				// 0/0, which gives NaN.
-				float d = this.explosionRadius - vector.sqrMagnitude / vector.magnitude;
+				// d is the radius minus the vertical distance: 2 units below gives 5 - 2 = 3.
+				float d = this.explosionRadius - vector.magnitude;
 				// Vertical part is d times 4 to 5.5; horizontal part is a flat 4 per unit of
 				// horizontal offset and does not fall off with distance.
 				Vector3 vector3 = -vector.normalized * d * (4f + 1.5f * num) + -vector2 * 4f;
@@ -87,10 +85,11 @@ public class Rocket : MonoBehaviour
 		{
 			base.transform.position = raycastHit.point;
 			this.Explode();
+			// Explode destroys the object at end of frame, so a timeout in the same frame must
+			// not explode it again.
+			return;
 		}
 		this.lifetime += Time.deltaTime;
-		// Explode destroys the object at end of frame, but a hit and a timeout in the same frame
-		// would each call Explode.
 		if (this.lifetime > 5f)
 		{
 			this.Explode();

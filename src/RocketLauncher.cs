@@ -17,6 +17,12 @@ public class RocketLauncher : MonoBehaviour
 		GameEventManager.actionEnablePlayerInput += this.ESCClosed;
 	}
 
+	private void OnDestroy()
+	{
+		GameEventManager.actionDisablePlayerInput -= this.ESCOpened;
+		GameEventManager.actionEnablePlayerInput -= this.ESCClosed;
+	}
+
 	private void ESCOpened()
 	{
 		this.isESCOpen = true;

@@ -43,6 +43,7 @@ public class Screenshotter : MonoBehaviour
         for (int i = 0; i < cols.Length; i++) { bounds.Encapsulate(cols[i].bounds); }
 
         //Make Transform for camera to cener around
+        if (mo.target != null) { Destroy(mo.target.gameObject); }
         GameObject go = new GameObject();
         go.transform.position = bounds.center;
         cam.transform.position = bounds.center;

@@ -26,10 +26,9 @@ public class SingleplayerMenu : MonoBehaviour
         {
             server.StartHostSingleplayer();
         }
-        catch
+        catch (System.Net.Sockets.SocketException)
         {
-            // On any failure to start the port is raised by one and the start retried, with no
-            // upper limit.
+            // When the port can't be had it is raised by one and the start retried.
             Globals.singlePlayerPort++;
             BeginSingleplayerGame(map, jump);
         }

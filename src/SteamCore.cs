@@ -20,7 +20,7 @@ public class SteamCore : MonoBehaviour
             string name = SteamFriends.GetPersonaName();
             Debug.Log(name);
 
-            gameJoinCallback = new CallResult<GameRichPresenceJoinRequested_t>(OnJoinGame);
+            gameJoinCallback = Callback<GameRichPresenceJoinRequested_t>.Create(OnJoinGame);
 
             steamStatsConnected = SteamUserStats.RequestCurrentStats();
             if (steamStatsConnected) {
@@ -36,7 +36,7 @@ public class SteamCore : MonoBehaviour
     /// Handles a friend's join request. The connect string must be something GameServer.ParseIPPort
     /// turns into an address and a port.
     /// </summary>
-    void OnJoinGame(GameRichPresenceJoinRequested_t pCallback, bool bIOFailure)
+    void OnJoinGame(GameRichPresenceJoinRequested_t pCallback)
     {
         Debug.Log("GameRichPresenceJoinRequested_t: " + pCallback.m_rgchConnect);
 
@@ -52,7 +52,7 @@ public class SteamCore : MonoBehaviour
         uiConnectingMessage.SetActive(true);
     }
 
-    CallResult<GameRichPresenceJoinRequested_t> gameJoinCallback;
+    Callback<GameRichPresenceJoinRequested_t> gameJoinCallback;
 
 
     bool steamStatsConnected;

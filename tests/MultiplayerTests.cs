@@ -97,6 +97,17 @@ public class MultiplayerTests : IClassFixture<MasterServer>
         game.Click("CreateMaps/MapRow(Clone)", "CreateGame");
         game.Until(() => game.Screen.Contains("Error/Text: Server name can't be empty"));
         Assert.False(Server.isNetworkActive);
+
+        // A master server that can't be reached refuses too, with the request's error.
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        Server.masterServerURL = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/server/api";
+        probe.Stop();
+        game.Set("ServerName", "Test Server");
+        game.Click("CreateGame");
+        game.Until(() => game.Screen.Contains("Error/Text: Connection refused"));
+        Assert.False(Server.isNetworkActive);
+        game.NoErrors();
     }
 
     [Theory]

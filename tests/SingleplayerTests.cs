@@ -77,6 +77,9 @@ public class SingleplayerTests
         game.Wait(1f);
         Assert.Contains("JumpTimer: 01:", game.Screen);
         game.NoErrors();
+        // A start that fails for a reason other than the port is not retried on the next port.
+        Assert.Throws<NullReferenceException>(() => Menu(game).BeginSingleplayerGame("NoSuchMap", 1));
+        Assert.Equal(29999, Globals.singlePlayerPort);
     }
 
     [Fact]
@@ -84,6 +87,13 @@ public class SingleplayerTests
     {
         using var game = new Game();
         var player = game.PlaySingleplayer();
+        // A key held for one frame that the player spends on the ground moves it too.
+        game.Until(() => player.GetComponent<CharacterController>().isGrounded);
+        Input.SetKey(KeyCode.W, true);
+        game.Frames();
+        Input.SetKey(KeyCode.W, false);
+        game.Wait(0.5f);
+        Assert.True(player.transform.position.z > spawn1.z);
         Hold(game, KeyCode.W, () => player.transform.position.z > 105f);
         game.Wait(1f);
         float z = player.transform.position.z;
@@ -224,6 +234,19 @@ public class SingleplayerTests
         Hold(game, KeyCode.W, () => Globals.activeJump == 1);
         Assert.True(Vector3.Distance(spawn1, player.transform.position) < 0.1f);
         Assert.Contains("JumpNumber: Jump 1", game.Screen);
+        game.NoErrors();
+    }
+
+    [Fact]
+    public void PlayOnAShortMapWithEveryJumpClearedRestartsAtJumpOne()
+    {
+        using var game = new Game();
+        Globals.mapInfo = game.Find<MapManager>().GetMapInfo("Map1");
+        Globals.mapInfo.jumpScreenShots.RemoveRange(2, 8);
+        GameEventManager.onJumpCompletedEvent(null, 1, 0, 2f, 0, MapSkillType.CONC);
+        GameEventManager.onJumpCompletedEvent(null, 2, 0, 2f, 0, MapSkillType.CONC);
+        game.PlaySingleplayer();
+        Assert.Equal(1, Globals.activeJump);
         game.NoErrors();
     }
 

@@ -167,6 +167,13 @@ public class WeaponsAndReplayTests
         {
             Assert.InRange(Time.time - shot, 4.95f, 5.05f);
             Assert.True(push.y <= 0f && push.z == 0f, push.ToString());
+            // One that explodes level with the player pushes it only sideways.
+            var level = UnityEngine.Object.Instantiate(game.Find<RocketLauncher>().prefabRocket, ply.transform.position + Vector3.right * 2f, Quaternion.identity);
+            level.GetComponent<Rocket>().speed = 0f;
+            level.SetActive(true);
+            while (level) game.Frames();
+            push = ply.GetVelocity();
+            Assert.True(push.x < -1f && push.y <= 0f, push.ToString());
         }
         game.NoErrors();
     }

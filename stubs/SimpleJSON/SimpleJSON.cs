@@ -9,11 +9,11 @@ namespace SimpleJSON
 {
     public static class JSON
     {
-        // Text that is not JSON (e.g. an empty response) gives an empty node, like a missing key.
+        // Text that is not JSON (e.g. an empty response) gives no node, as SimpleJSON's parser does.
         public static JSONNode Parse(string text)
         {
             try { return new JSONNode(JsonNode.Parse(text ?? "")); }
-            catch (JsonException) { return new JSONNode(null); }
+            catch (JsonException) { return null; }
         }
     }
 

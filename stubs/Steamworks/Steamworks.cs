@@ -35,10 +35,10 @@ namespace Steamworks
         }
 
         // Host-side only (not in the real API): what the Steam overlay's "Join game" does on a friend's
-        // connect string. Posts it to every registered CallResult<GameRichPresenceJoinRequested_t> handler.
+        // connect string. Posts it to every registered Callback<GameRichPresenceJoinRequested_t> handler.
         public static void PostJoinRequest(string connect)
         {
-            CallResult<GameRichPresenceJoinRequested_t>.Post(new GameRichPresenceJoinRequested_t { m_rgchConnect = connect });
+            Callback<GameRichPresenceJoinRequested_t>.Post(new GameRichPresenceJoinRequested_t { m_rgchConnect = connect });
         }
     }
 
@@ -52,24 +52,25 @@ namespace Steamworks
         public string m_rgchConnect;
     }
 
-    public sealed class CallResult<T>
+    public sealed class Callback<T>
     {
-        public delegate void APIDispatchDelegate(T param, bool bIOFailure);
+        public delegate void DispatchDelegate(T param);
 
-        static readonly List<APIDispatchDelegate> handlers = new List<APIDispatchDelegate>();
+        static readonly List<DispatchDelegate> handlers = new List<DispatchDelegate>();
 
-        public CallResult(APIDispatchDelegate func)
+        public static Callback<T> Create(DispatchDelegate func)
         {
-            if (func != null) handlers.Add(func);
+            handlers.Add(func);
+            return new Callback<T>();
         }
 
         internal static void Post(T param)
         {
-            foreach (APIDispatchDelegate handler in handlers.ToArray())
+            foreach (DispatchDelegate handler in handlers.ToArray())
                 if (!(handler.Target is UnityEngine.Object owner) || owner)
                 {
                     // Steam runs callbacks from the game's frame, where Unity logs what they throw.
-                    try { handler(param, false); }
+                    try { handler(param); }
                     catch (Exception ex) { UnityEngine.Debug.LogException(ex); }
                 }
         }
