@@ -19,8 +19,9 @@ public partial class Push : MonoBehaviour {
 	}
 
     void OnTriggerEnter(Collider other) {
-        if (other.GetComponent<CPMPlayer>() != null) {
-            ply = other.GetComponent<CPMPlayer>();
+        CPMPlayer entering = other.GetComponent<CPMPlayer>();
+        if (entering != null) {
+            ply = entering;
         }
     }
 

@@ -19,12 +19,19 @@ public class MasterServer : IDisposable
     public readonly string url;
     readonly Process process;
 
-    public MasterServer()
+    /// <summary>A local port that nothing listens on.</summary>
+    public static int FreePort()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
+        return port;
+    }
+
+    public MasterServer()
+    {
+        int port = FreePort();
         url = "http://127.0.0.1:" + port + "/server/api";
         process = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "MasterServer.dll") + " " + port) { RedirectStandardOutput = true });
         process.StandardOutput.ReadLine();
@@ -99,10 +106,7 @@ public class MultiplayerTests : IClassFixture<MasterServer>
         Assert.False(Server.isNetworkActive);
 
         // A master server that can't be reached refuses too, with the request's error.
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        Server.masterServerURL = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/server/api";
-        probe.Stop();
+        Server.masterServerURL = "http://127.0.0.1:" + MasterServer.FreePort() + "/server/api";
         game.Set("ServerName", "Test Server");
         game.Click("CreateGame");
         game.Until(() => game.Screen.Contains("Error/Text: Connection refused"));
