@@ -1,8 +1,6 @@
 using UnityEngine;
 using ConcGame;
 
-using Conc = ConcGame.Globals;
-
 public class ChangeMapMenu : MonoBehaviour {
 
 	public UIMapList mapList;

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace ConcGame
-{
 public partial class Conc : MonoBehaviour
 {
     private Rigidbody body;
@@ -179,5 +177,4 @@ public partial class Conc : MonoBehaviour
 
         transform.position = transform.position + velocity * Time.deltaTime;
     }
-}
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ConcGame;
 
 public class ConcThrow : MonoBehaviour
 {

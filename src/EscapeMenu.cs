@@ -1,8 +1,6 @@
 using UnityEngine;
 using ConcGame;
 
-using Conc = ConcGame.Globals;
-
 public class EscapeMenu : MonoBehaviour {
 
 	public GameServer server;
@@ -18,7 +16,7 @@ public class EscapeMenu : MonoBehaviour {
 	
 	void Update()
 	{
-        if( !Conc.inGame)
+        if( !Globals.inGame)
             return;
     }
 
@@ -29,9 +27,9 @@ public class EscapeMenu : MonoBehaviour {
         
         // The hub and skill buttons appear only in multiplayer. Changing map also requires this
         // client to be hosting.
-        gotoHUBButton.SetActive(Conc.isMultiplayer);
-        changeSkillButton.SetActive(Conc.isMultiplayer);
-        changeMapButton.SetActive(Conc.isMultiplayer && server.isHostingGame);
+        gotoHUBButton.SetActive(Globals.isMultiplayer);
+        changeSkillButton.SetActive(Globals.isMultiplayer);
+        changeMapButton.SetActive(Globals.isMultiplayer && server.isHostingGame);
         
         gameObject.SetActive( true);
 

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using ConcGame;
 
-using Conc = ConcGame.Globals;
-
 /// <summary>
 /// Subscribes to GameEventManager events in Start and then hides itself. The object must be active
 /// at scene load, or Start never runs and nothing is registered.
@@ -66,11 +64,11 @@ public class HUD : MonoBehaviour {
 	{
 		// Examples: "1 Conc Used", "3 Rockets Used", "0 Jumps". For CLIMB no branch matches and
 		// the old text stays.
-		if( Conc.selectedSkill == MapSkillType.CONC)
+		if( Globals.selectedSkill == MapSkillType.CONC)
             itemsConsumedCounter.text = _consumedCount +" Conc"+(_consumedCount != 1 ? "s" : "")+" Used";
-        if (Conc.selectedSkill == MapSkillType.ROCKET)
+        if (Globals.selectedSkill == MapSkillType.ROCKET)
             itemsConsumedCounter.text = _consumedCount + " Rocket" + (_consumedCount != 1 ? "s" : "") + " Used";
-        if (Conc.selectedSkill == MapSkillType.BHOP)
+        if (Globals.selectedSkill == MapSkillType.BHOP)
             itemsConsumedCounter.text = _consumedCount + " Jump" + (_consumedCount != 1 ? "s" : "") + "";
     }
 
@@ -227,17 +225,17 @@ public class HUD : MonoBehaviour {
 
         GameEventManager.onSelectSkillType += delegate
         {
-            if( Conc.selectedSkill == MapSkillType.CONC)
+            if( Globals.selectedSkill == MapSkillType.CONC)
             {
                 concDisplayIcon.enabled = true;
                 concCounter.enabled = true;
             }
-            if( Conc.selectedSkill == MapSkillType.ROCKET)
+            if( Globals.selectedSkill == MapSkillType.ROCKET)
             {
                 concDisplayIcon.enabled = false;
                 concCounter.enabled = true;
             }
-            if( (Conc.selectedSkill == MapSkillType.BHOP) || (Conc.selectedSkill == MapSkillType.CLIMB))
+            if( (Globals.selectedSkill == MapSkillType.BHOP) || (Globals.selectedSkill == MapSkillType.CLIMB))
             {
                 concDisplayIcon.enabled = false;
                 concCounter.enabled = false;

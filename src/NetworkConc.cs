@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Networking.NetworkSystem;
-using ConcGame;
 public class NetworkConc : NetworkBehaviour
 {
     public AudioClip[] explodeSounds;

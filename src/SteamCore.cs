@@ -1,8 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Steamworks;
-
-using Conc = ConcGame.Globals;
+using ConcGame;
 
 public class SteamCore : MonoBehaviour
 {	
@@ -43,7 +42,7 @@ public class SteamCore : MonoBehaviour
         GameServer.IPPort addr = GameServer.ParseIPPort(pCallback.m_rgchConnect);
 
         // Set before StartClient, so the flag is already true while the client connects.
-        Conc.isMultiplayer = true;
+        Globals.isMultiplayer = true;
 
         server.networkAddress = addr.ip;
         server.networkPort = addr.port;
