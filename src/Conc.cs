@@ -61,8 +61,8 @@ public partial class Conc : MonoBehaviour
                     // Ranges from 0 to 1 and reaches 1 when the grenade is straight below the
                     // player, which adds up to 30% more vertical push.
                     float downwardDot = Mathf.Max(Vector3.Dot(diff.normalized, Vector3.down),0);
-                    Vector3 heightVector = diff;
-                    heightVector.y = 0;
+                    Vector3 flatDiff = diff;
+                    flatDiff.y = 0;
                     diff.x = 0;
                     diff.z = 0;
                     // Only the vertical part of diff is left here, so sqrMagnitude / magnitude
@@ -71,7 +71,7 @@ public partial class Conc : MonoBehaviour
                     float multiplier = (diff.sqrMagnitude / diff.magnitude);
                     // The horizontal push points away from the grenade and grows with horizontal
                     // distance: 3 units away gives 12.
-                    Vector3 force = (-diff.normalized * multiplier * (5f + 1.5f * downwardDot)) + -heightVector * 4f;
+                    Vector3 force = (-diff.normalized * multiplier * (5f + 1.5f * downwardDot)) + -flatDiff * 4f;
                     // Only upward force is capped; downward force is not limited.
                     if (force.y > 32f)
                     {

@@ -8,20 +8,20 @@ public class ConcPickup : MonoBehaviour
 {
 	private void OnTriggerEnter(Collider other)
 	{
-		ConcThrow component = other.GetComponent<ConcThrow>();
-		if (component != null && component.networkService.IsLocalPlayer())
+		ConcThrow concThrow = other.GetComponent<ConcThrow>();
+		if (concThrow != null && concThrow.networkService.IsLocalPlayer())
 		{
-			component.GiveConcs(this.concs, this.playerMaxConcs);
+			concThrow.GiveConcs(this.concs, this.playerMaxConcs);
 			base.GetComponent<AudioSource>().Play();
 			// Disabling the collider stops repeated triggers while the pickup is hidden.
 			base.GetComponent<Collider>().enabled = false;
 			this.model.gameObject.SetActive(false);
-			GameObject tmp = base.gameObject;
+			GameObject pickup = base.gameObject;
 			CInvoker.InvokeDelayed(delegate()
 			{
 				// Compared through Unity's null, so a pickup destroyed before the delay ends is
 				// skipped.
-				if (tmp == null)
+				if (pickup == null)
 				{
 					return;
 				}

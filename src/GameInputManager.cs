@@ -12,30 +12,30 @@ public class GameInputManager : MonoBehaviour
 	/// </summary>
 	public float GetAxis(bool vertical)
 	{
-		float num = 0f;
+		float axis = 0f;
 		if (vertical)
 		{
 			if (Input.GetKey(this.binds.keyForward))
 			{
-				num += 1f;
+				axis += 1f;
 			}
 			if (Input.GetKey(this.binds.keyBackward))
 			{
-				num -= 1f;
+				axis -= 1f;
 			}
 		}
 		else
 		{
 			if (Input.GetKey(this.binds.keyLeft))
 			{
-				num -= 1f;
+				axis -= 1f;
 			}
 			if (Input.GetKey(this.binds.keyRight))
 			{
-				num += 1f;
+				axis += 1f;
 			}
 		}
-		return num;
+		return axis;
 	}
 
 	private void Start()

@@ -56,10 +56,10 @@ public class RocketLauncher : MonoBehaviour
 				GameEventManager.onConsumeItem();
 				GameEventManager.onSetRocketsEvent(this.ply, this.rockets);
 				GameEventManager.onPlayerShootRocket();
-				GameObject gameObject = this.ShootRocket();
+				GameObject rocket = this.ShootRocket();
 				// Sends the local rocket's pose, speed and instance id so other clients can spawn
 				// a matching ghost.
-				this.networkService.CmdSpawnGhostRocket(gameObject.transform.position, gameObject.transform.rotation, gameObject.GetComponent<Rocket>().speed, gameObject.GetInstanceID());
+				this.networkService.CmdSpawnGhostRocket(rocket.transform.position, rocket.transform.rotation, rocket.GetComponent<Rocket>().speed, rocket.GetInstanceID());
 			}
 		}
 	}
@@ -78,10 +78,10 @@ public class RocketLauncher : MonoBehaviour
 	{
 		// Spawns at eye height along the view rotation, so the rocket flies where the player
 		// looks.
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.prefabRocket, base.transform.position + Vector3.up * this.ply.playerViewYOffset, this.ply.playerView.rotation);
-		gameObject.SetActive(true);
+		GameObject rocket = UnityEngine.Object.Instantiate<GameObject>(this.prefabRocket, base.transform.position + Vector3.up * this.ply.playerViewYOffset, this.ply.playerView.rotation);
+		rocket.SetActive(true);
 		this.ply.PlayLocalSound(this.soundShoot);
-		return gameObject;
+		return rocket;
 	}
 
 	public GameObject prefabRocket;
