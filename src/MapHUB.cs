@@ -149,12 +149,12 @@ public class MapHUB : MonoBehaviour {
                     "Jump " + Globals.activeJump + " Complete",
                 () =>
                 {
-                    UIMaster HUD = FindObjectOfType<UIMaster>();
+                    UIMaster uiMaster = FindObjectOfType<UIMaster>();
                     GameEventManager.onJumpCompletedEvent(ply,
                         Globals.activeJump,
-                        HUD.HUD.failCount,
-                        HUD.HUD.GetJumpTimeInSeconds(),
-                        HUD.HUD.consumedCount,
+                        uiMaster.HUD.failCount,
+                        uiMaster.HUD.GetJumpTimeInSeconds(),
+                        uiMaster.HUD.consumedCount,
                         Globals.selectedSkill);
                     CompleteJump(ply);
                 });
