@@ -83,7 +83,7 @@ public partial class Conc : MonoBehaviour
         }
         GameObject boom = new GameObject("boom");
         boom.transform.position = transform.position;
-        AudioSource explodesound = boom.AddComponent<AudioSource>() as AudioSource;
+        AudioSource explodesound = boom.AddComponent<AudioSource>();
         explodesound.spatialBlend = 1f;
         explodesound.clip = explodeSounds[Random.Range(0, explodeSounds.Length)];
         explodesound.volume = 0.5f;
@@ -141,7 +141,7 @@ public partial class Conc : MonoBehaviour
         }
         if (hits.Length > 0)
         {
-            normal /= (float)hits.Length;
+            normal /= hits.Length;
             Vector3 twist = Vector3.Project(horizontal, normal.normalized) * wallBounciness;
             if (twist.sqrMagnitude > maxBounceVelocity * maxBounceVelocity)
             {
@@ -166,7 +166,7 @@ public partial class Conc : MonoBehaviour
         }
         if (hits.Length > 0) // Floor bounce
         {
-            normal /= (float)hits.Length;
+            normal /= hits.Length;
             Vector3 bounceDir = normal.normalized * horizontal.magnitude * floorBounciness;
             Debug.DrawLine(hits[0].point, hits[0].point + bounceDir, Color.red);
             // On flat ground, falling at 6 gives bounceDir = 15 up, so velocity.y becomes +15. The

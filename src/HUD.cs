@@ -252,7 +252,7 @@ public class HUD : MonoBehaviour {
 
 	public void AddCenterMessage( string text, float delay = 4.0f)
 	{
-		var msg = Instantiate(prefabCenterMessage) as GameObject;
+		var msg = Instantiate(prefabCenterMessage);
 		msg.SetActive(true);
 		// Passing false keeps the prefab's local layout instead of its world position.
 		msg.transform.SetParent(prefabCenterMessage.transform.parent, false);
@@ -301,7 +301,7 @@ public class HUD : MonoBehaviour {
 		if( f == 0)
 			failMsg = "Perfect";
 
-		GameObject entry = Instantiate(prefabJumpListEntry) as GameObject;
+		GameObject entry = Instantiate(prefabJumpListEntry);
 		entry.transform.SetParent(prefabJumpListEntry.transform.parent);
 		entry.SetActive(true);
 		// Scale is reset because SetParent keeps world space by default, which can distort scale

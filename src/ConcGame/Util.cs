@@ -10,7 +10,7 @@ namespace ConcGame
 		/// </summary>
 		public static string GetFormattedTimeString(float secs)
 		{
-			TimeSpan timeSpan = TimeSpan.FromMilliseconds((double)(secs * 1000f));
+			TimeSpan timeSpan = TimeSpan.FromMilliseconds(secs * 1000f);
 			string result;
 			if (timeSpan.Minutes > 0)
 			{
