@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class Conc : MonoBehaviour
+public class Conc : MonoBehaviour
 {
     private Rigidbody body;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Networking.NetworkSystem;
-public partial class NetworkRocket : NetworkBehaviour {
+public class NetworkRocket : NetworkBehaviour {
     public GameObject prefabExplosion;
 	public AudioClip launchSound;
 	public AudioClip[] explodeSounds;

@@ -5,10 +5,10 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization;
 using ConcGame;
 
-public partial class PlayerSimulator : MonoBehaviour {
+public class PlayerSimulator : MonoBehaviour {
 
     [System.Serializable]
-    private partial class Frame {
+    private class Frame {
         public Frame(Vector3 pos, Quaternion rot, Vector3 vel) { this.pos = pos; this.rot = rot; this.vel = vel; }
         public Vector3 pos;
         public Quaternion rot;
@@ -21,7 +21,7 @@ public partial class PlayerSimulator : MonoBehaviour {
         RELEASE_CONC
     }
     [System.Serializable]
-    private partial class Action {
+    private class Action {
         public Action(float time, ActionType action) { this.time = time; this.action = action; }
         public Action(float time, ActionType action, Vector3 vector) { this.time = time; this.action = action; this.vectorData = vector; }
         public float time;

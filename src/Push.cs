@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class Push : MonoBehaviour {
+public class Push : MonoBehaviour {
 
     public Vector3 force;
 
