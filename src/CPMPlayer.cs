@@ -358,11 +358,9 @@ public class CPMPlayer : MonoBehaviour
         // frameForces act as accelerations scaled by deltaTime, unlike ConcPush, which changes
         // velocity directly.
         playerVelocity += frameForces * Time.deltaTime;
-        Vector3 frameForceSave = frameForces;
         frameForces = Vector3.zero;
 
         ProcessInput();
-        Vector3 position = transform.position;
         CollisionFlags colFlags = _controller.Move(playerVelocity * Time.deltaTime);
         Debug.DrawLine(transform.position, transform.position + playerVelocity, Color.yellow);
         if ((colFlags & CollisionFlags.Above) != 0)

@@ -262,7 +262,7 @@ public class PlayerSimulator : MonoBehaviour {
         BinaryFormatter bf = getBinaryFormatter();
 
         // Read only to advance past the header; the map name is not used.
-        string mapname = reader.ReadString();
+        reader.ReadString();
         Globals.activeJump = reader.ReadInt32();
         playbackSkill = (MapSkillType)reader.ReadInt32();
         frames = (List<Frame>)bf.Deserialize(file);
